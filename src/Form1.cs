@@ -165,7 +165,7 @@ namespace idvrapide2026
                 byte[] bytes = sha.ComputeHash(Encoding.UTF8.GetBytes(input));
                 // The 32-byte digest becomes 64 upper-case hexadecimal characters, the same form
                 // that is written to and read from the licence file.
-                return Convert.ToHexString(bytes);
+                return BitConverter.ToString(bytes).Replace("-", "");
             }
 
         }

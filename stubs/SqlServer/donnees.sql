@@ -1,0 +1,52 @@
+-- Documents d'exemple du remplaçant SQL Server : trois clients, quatre véhicules, des factures (FA),
+-- un avoir (AV) et un devis (DE, que la recherche par immatriculation laisse de côté).
+INSERT INTO VehicleModel VALUES
+    (1, 'RENAULT', 'CLIO IV 1.5 DCI'),
+    (2, 'PEUGEOT', '208 1.2 PURETECH'),
+    (3, 'CITROEN', 'C3 AIRCROSS');
+
+INSERT INTO SaleDocument VALUES
+    (1, 'FA00101', 'FA', 'MARTIN JEAN', '2026-03-12', 506.40, 101.28, 607.68),
+    (2, 'FA00145', 'FA', 'MARTIN JEAN', '2026-09-05', 129.90, 25.98, 155.88),
+    (3, 'AV00012', 'AV', 'MARTIN JEAN', '2026-09-20', -45.00, -9.00, -54.00),
+    (4, 'DE00033', 'DE', 'MARTIN JEAN', '2026-10-01', 890.00, 178.00, 1068.00),
+    (5, 'FA00150', 'FA', 'DURAND SOPHIE', '2026-09-10', 285.00, 57.00, 342.00),
+    (6, 'FA00160', 'FA', 'MARTIN JEAN', '2026-10-15', 64.90, 12.98, 77.88),
+    (7, 'FA00170', 'FA', 'LEROY PAUL', '2026-11-02', 340.00, 68.00, 408.00);
+
+INSERT INTO VehicleAssociatedSaleDocument VALUES
+    (1, 1, 1, 'AB-123-CD', 84210),
+    (2, 2, 1, 'AB-123-CD', 91532),
+    (3, 3, 1, 'AB-123-CD', 91532),
+    (4, 4, 1, 'AB-123-CD', 92004),
+    (5, 5, 2, 'EF-456-GH', 30125),
+    (6, 6, 3, 'GH-789-JK', 15870),
+    (7, 7, 2, 'JK-321-LM', 122480);
+
+INSERT INTO SaleDocumentLine VALUES
+    (1, 1, 1, 'MO-REV', 'REVISION COMPLETE SELON PRECONISATIONS CONSTRUCTEUR', 1, 120.00, 0, 120.00),
+    (2, 1, 2, 'HUILE-5W30', 'HUILE MOTEUR 5W30 (LITRE)', 5, 11.90, 0, 59.50),
+    (3, 1, 3, 'FILT-HUILE', 'FILTRE A HUILE', 1, 14.50, 0, 14.50),
+    (4, 1, 4, 'FILT-AIR', 'FILTRE A AIR', 1, 21.90, 0, 21.90),
+    (5, 1, 5, 'FILT-GAZ', 'FILTRE A GAZOLE', 1, 38.50, 0, 38.50),
+    (6, 1, 6, 'FILT-HAB', 'FILTRE D''HABITACLE', 1, 24.90, 0, 24.90),
+    (7, 1, 7, 'PLAQ-AV', 'JEU DE PLAQUETTES AVANT', 1, 62.00, 10, 55.80),
+    (8, 1, 8, 'MO-FREIN', 'MAIN D''OEUVRE FREINAGE', 1, 45.00, 0, 45.00),
+    (9, 1, 9, 'LIQ-FREIN', 'LIQUIDE DE FREIN DOT4', 1, 16.50, 0, 16.50),
+    (10, 1, 10, 'BALAI-ESS', 'BALAIS D''ESSUIE-GLACE', 2, 19.90, 0, 39.80),
+    (11, 1, 11, 'AMPOULE-H7', 'AMPOULE H7', 2, 8.50, 0, 17.00),
+    (12, 1, 12, 'LAVE-GLACE', 'LAVE-GLACE HIVER', 1, 6.90, 0, 6.90),
+    (13, 1, 13, 'DIV', 'CONTROLE DES NIVEAUX ET DE LA PRESSION DES PNEUS', 1, 0, 0, 0),
+    (14, 1, 14, 'COMMENT', 'PROCHAINE REVISION A 100 000 KM', 0, 0, 0, 0),
+    (15, 1, 15, 'MO-DIAG', 'DIAGNOSTIC ELECTRONIQUE', 1, 49.00, 0, 49.00),
+    (16, 1, 16, 'REMISE', 'GESTE COMMERCIAL', 1, -2.90, 0, -2.90),
+    (17, 2, 1, 'PNEU-195', 'PNEU 195/55 R16 87H', 2, 54.95, 0, 109.90),
+    (18, 2, 2, 'MO-PNEU', 'MONTAGE ET EQUILIBRAGE', 2, 10.00, 0, 20.00),
+    (19, 3, 1, 'MO-PNEU', 'AVOIR : EQUILIBRAGE FACTURE EN DOUBLE', 1, -45.00, 0, -45.00),
+    (20, 4, 1, 'EMBRAY', 'KIT EMBRAYAGE AVEC VOLANT MOTEUR', 1, 890.00, 0, 890.00),
+    (21, 5, 1, 'DISQ-AV', 'DISQUES DE FREIN AVANT (PAIRE)', 1, 145.00, 0, 145.00),
+    (22, 5, 2, 'PLAQ-AV', 'JEU DE PLAQUETTES AVANT', 1, 65.00, 0, 65.00),
+    (23, 5, 3, 'MO-FREIN', 'MAIN D''OEUVRE FREINAGE', 1, 75.00, 0, 75.00),
+    (24, 6, 1, 'BATT-70', 'BATTERIE 70AH', 1, 64.90, 0, 64.90),
+    (25, 7, 1, 'DISTRIB', 'KIT DE DISTRIBUTION AVEC POMPE A EAU', 1, 240.00, 0, 240.00),
+    (26, 7, 2, 'MO-DIST', 'MAIN D''OEUVRE DISTRIBUTION', 1, 100.00, 0, 100.00);
