@@ -69,12 +69,13 @@ namespace idvrapide2026.Tests
             return form;
         }
 
-        public static object Appeler(object objet, string methode, params object[] arguments)
+        // Une méthode privée : InitializeComponent, ou un gestionnaire de clic (sender, e).
+        public static void Appeler(object objet, string methode)
         {
             var m = objet.GetType().GetMethod(methode, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
             try
             {
-                return m.Invoke(objet, m.GetParameters().Length == 0 ? null : arguments.Length > 0 ? arguments : new object[] { null, EventArgs.Empty });
+                m.Invoke(objet, m.GetParameters().Length == 0 ? null : new object[] { null, EventArgs.Empty });
             }
             catch (TargetInvocationException ex)
             {

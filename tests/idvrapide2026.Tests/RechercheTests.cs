@@ -39,7 +39,9 @@ namespace idvrapide2026.Tests
             Assert.Equal(new[] { "PNEU-195", "MO-PNEU" }, new[] { lignes[6][0], lignes[7][0] });
             Assert.Equal("FA00101", lignes[9][0]);
             Assert.Equal(N(506.40m), lignes[9][3]);
-            Assert.Equal(Enumerable.Range(1, 16).Select(i => i).ToArray(), lignes.Skip(11).Select(l => new[] { "MO-REV", "HUILE-5W30", "FILT-HUILE", "FILT-AIR", "FILT-GAZ", "FILT-HAB", "PLAQ-AV", "MO-FREIN", "LIQ-FREIN", "BALAI-ESS", "AMPOULE-H7", "LAVE-GLACE", "DIV", "COMMENT", "MO-DIAG", "REMISE" }.ToList().IndexOf(l[0]) + 1).ToArray());
+            // les lignes de la facture dans l'ordre des lignes
+            Assert.Equal(new[] { "MO-REV", "HUILE-5W30", "FILT-HUILE", "FILT-AIR", "FILT-GAZ", "FILT-HAB", "PLAQ-AV", "MO-FREIN",
+                "LIQ-FREIN", "BALAI-ESS", "AMPOULE-H7", "LAVE-GLACE", "DIV", "COMMENT", "MO-DIAG", "REMISE" }, lignes.Skip(11).Select(l => l[0]));
             Assert.Equal(27, lignes.Count);
             Assert.Equal(new[] { Color.LightBlue, Color.LightSalmon, Color.LightGray, Color.LightBlue, Color.LightSalmon, Color.LightGray, Color.LightBlue },
                 new[] { couleurs[0], couleurs[1], couleurs[3], couleurs[4], couleurs[5], couleurs[8], couleurs[9] });
