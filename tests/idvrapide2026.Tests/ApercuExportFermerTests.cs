@@ -6,15 +6,6 @@ namespace idvrapide2026.Tests
 {
     public class ApercuExportFermerTests
     {
-        // Form1 derrière son contrôle de licence, sa grille remplie par la recherche.
-        private static Form1 Rechercher(string immat)
-        {
-            var form = Banc.OuvrirForm1();
-            Banc.Champ<TextBox>(form, "textBox1").Text = immat;
-            Banc.Appeler(form, "button1_Click");
-            return form;
-        }
-
         [Fact]
         public void ApercuSurPlusieursPagesRecommenceALaPremiereLigne()
         {
@@ -32,7 +23,7 @@ namespace idvrapide2026.Tests
             };
             var messages = Banc.Executer(() =>
             {
-                var form = Rechercher("-"); // tout l'historique : plus d'une page
+                var form = Banc.Rechercher("-"); // tout l'historique : plus d'une page
                 Banc.Appeler(form, "pictureBox1_Click");
                 Banc.Appeler(form, "pictureBox1_Click");
                 Banc.Appeler(Banc.OuvrirForm1(), "pictureBox1_Click"); // grille vide
@@ -52,7 +43,7 @@ namespace idvrapide2026.Tests
             List<string[]> lignes = null;
             var messages = Banc.Executer(() =>
             {
-                var form = Rechercher("AB-123");
+                var form = Banc.Rechercher("AB-123");
                 var grille = Banc.Champ<DataGridView>(form, "dataGridView1");
                 // des saisies dans la grille qu'Excel prendrait pour des formules
                 grille.Rows[1].Cells[6].Value = "=SOMME(A1:A2)";

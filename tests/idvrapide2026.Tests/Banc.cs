@@ -69,6 +69,15 @@ namespace idvrapide2026.Tests
             return form;
         }
 
+        // Form1 derrière son contrôle de licence, l'immatriculation saisie, puis RECHERCHE PAR IMMAT.
+        public static Form1 Rechercher(string immat)
+        {
+            var form = OuvrirForm1();
+            Champ<TextBox>(form, "textBox1").Text = immat;
+            Appeler(form, "button1_Click");
+            return form;
+        }
+
         // Une méthode privée : InitializeComponent, ou un gestionnaire de clic (sender, e).
         public static void Appeler(object objet, string methode)
         {
@@ -111,6 +120,7 @@ namespace idvrapide2026.Tests
                         if (!form.Visible || vues.Contains(form)) continue;
                         if (form.GetType().Name == "MessageBoxForm")
                         {
+                            vues.Add(form);
                             messages.Add(Champ<string>(form, "msgbox_text"));
                             form.Close();
                         }

@@ -5,13 +5,6 @@ namespace idvrapide2026.Tests
 {
     public class RechercheTests
     {
-        private static DataGridView Rechercher(Form1 form, string immat)
-        {
-            Banc.Champ<TextBox>(form, "textBox1").Text = immat;
-            Banc.Appeler(form, "button1_Click");
-            return Banc.Champ<DataGridView>(form, "dataGridView1");
-        }
-
         [Fact]
         public void RechercheParImmatriculation()
         {
@@ -20,7 +13,7 @@ namespace idvrapide2026.Tests
             var couleurs = new List<Color>();
             var messages = Banc.Executer(() =>
             {
-                var grille = Rechercher(Banc.OuvrirForm1(), "123-C");
+                var grille = Banc.Champ<DataGridView>(Banc.Rechercher("123-C"), "dataGridView1");
                 lignes = Banc.Lignes(grille);
                 couleurs = grille.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.DefaultCellStyle.BackColor).ToList();
             });
@@ -54,7 +47,7 @@ namespace idvrapide2026.Tests
             Banc.PreparerDossier();
             File.Delete(@"C:\IDVRAPIDE2026\idvrapide.ini"); // une requête ne trouverait pas sa connexion
             int colonnes = -1;
-            var messages = Banc.Executer(() => colonnes = Rechercher(Banc.OuvrirForm1(), "").Columns.Count);
+            var messages = Banc.Executer(() => colonnes = Banc.Champ<DataGridView>(Banc.Rechercher(""), "dataGridView1").Columns.Count);
             Assert.Equal(new[] { "Veuillez indiquer une immatriculation" }, messages);
             Assert.Equal(0, colonnes);
         }
