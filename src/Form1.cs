@@ -363,185 +363,194 @@ namespace idvrapide2026
             // The waiting form is shown before the check, so both branches close it.
             if (textBox1.Text != "")
             {
-                // lire la source de donnée  dans le fichier idvrapide.ini
-                string chemin = @"C:\IDVRAPIDE2026\idvrapide.ini";
-
-                string DataSource = "";
-                string InitialCatalog = "";
-                string UserID = "";
-
-                // Lines are matched by prefix only; a key repeated later in the file overrides the
-                // earlier value, and a missing key leaves an empty string.
-                foreach (var line in File.ReadAllLines(chemin))
+                try
                 {
-                    if (line.StartsWith("DataSource=")) DataSource = line.Substring("DataSource=".Length);
-                    if (line.StartsWith("InitialCatalog=")) InitialCatalog = line.Substring("InitialCatalog=".Length);
-                    if (line.StartsWith("UserID=")) UserID = line.Substring("UserID=".Length);
-                }
-                // Connexion à la base de l'option renseignée par l'utilisateur -----------------------------
-                string connectionString = $"Data Source={DataSource};Initial Catalog={InitialCatalog};User ID={UserID};Password=CHANGE_ME;TrustServerCertificate=True;";
-                using (SqlConnection connection = new SqlConnection(connectionString))
-                {
-                    connection.Open();
-                    // Requête SELECT  
-                    string champs = "Saledocument.id, " +
-                                    "Saledocument.documentnumber, " +
-                                    "Saledocument.Customername, " +
-                                    "Saledocument.Documentdate, " +
-                                    "Saledocument.Numberprefix, " +
-                                    "SaleDocument.AmountVatExcluded, " +
-                                    "SaleDocument.VatAmount, " +
-                                    "SaleDocument.AmountVatIncluded, " +
-                                    "VehicleAssociatedSaleDocument.Vehicleregistrationnumber, " +
-                                    "VehicleAssociatedSaleDocument.vehiclemodelid, " +
-                                    "VehicleModel.VehicleBrandId, " +
-                                    "VehicleModel.caption AS VehicleModelcaption, " +
-                                    "VehicleAssociatedSaleDocument.VehicleMileage, " +
-                                    "VehicleAssociatedSaleDocument.VehicleRegistrationNumber, " +
-                                    "SaledocumentLine.Itemid, " +
-                                    "SaledocumentLine.descriptionclear, " +
-                                    "SaledocumentLine.quantity, " +
-                                    "SaledocumentLine.SalePriceVatExcluded," +
-                                    "SaleDocumentLine.UnitDiscountRate, " +
-                                    "SaleDocumentLine.NetAmountVatExcluded, " +
-                                    "Saledocumentline.Lineorder" ;
-                    // DISTINCT removes rows that the joins would duplicate; ordering by line order
-                    // keeps each document's lines in sequence under its summary row.
-                    string query = $"SELECT DISTINCT {champs} " +
-                                        "FROM Saledocument " +
-                                        "LEFT JOIN VehicleAssociatedSaleDocument " +
-                                        "ON Saledocument.id = VehicleAssociatedSaleDocument.saledocumentid " +
-                                        "LEFT JOIN SaleDocumentLine " +
-                                        "ON Saledocument.id = SaledocumentLine.Documentid " +
-                                        "LEFT JOIN VehicleModel " +
-                                        "ON VehicleAssociatedSaleDocument.VehicleModelId = VehicleModel.Id " +
-                                        "WHERE VehicleAssociatedSaleDocument.Vehicleregistrationnumber LIKE @immat " +
-                                        "AND Saledocument.Numberprefix IN ('FA', 'AV', 'FV', 'TMP') " +
-                                        "ORDER BY Saledocument.Documentdate DESC, " +
-                                        "Saledocument.documentnumber DESC, Saledocumentline.Lineorder;";
+                    // lire la source de donnée  dans le fichier idvrapide.ini
+                    string chemin = @"C:\IDVRAPIDE2026\idvrapide.ini";
 
-                    // Exécution de la requête
-                    SqlCommand command = new SqlCommand(query, connection);
+                    string DataSource = "";
+                    string InitialCatalog = "";
+                    string UserID = "";
 
-                    // The plate is passed as a parameter wrapped in % so any registration
-                    // containing the typed text matches; an empty box never reaches this point.
-                    command.Parameters.AddWithValue("@immat", "%" + textBox1.Text + "%");
-                    SqlDataReader reader = command.ExecuteReader();
-
-                    // Remplir DataGridView
-                    dataGridView1.Rows.Clear();
-                    dataGridView1.Columns.Clear();
-                    dataGridView1.Columns.Add("document", "Document");
-                    dataGridView1.Columns.Add("client", "Client");
-                    dataGridView1.Columns.Add("date", "Date");
-                    dataGridView1.Columns.Add("ht", "Total HT");
-                    dataGridView1.Columns.Add("tva", "Total TVA");
-                    dataGridView1.Columns.Add("ttc", "Total TTC");
-                    dataGridView1.Columns.Add("marque", "Marque");
-                    dataGridView1.Columns.Add("modele", "Modèle");
-                    dataGridView1.Columns.Add("km", "Kilomètres");
-                    dataGridView1.Columns.Add("immat", "Immatr.");
-
-                    // Style en-têtes de colonnes
-                    dataGridView1.EnableHeadersVisualStyles = false;
-                    dataGridView1.ColumnHeadersDefaultCellStyle.BackColor = System.Drawing.Color.LightBlue;
-                    dataGridView1.ColumnHeadersDefaultCellStyle.Font = new Font("Arial", 10, FontStyle.Bold);
-
-                    // Style du texte dans les cellules
-                    dataGridView1.DefaultCellStyle.Font = new Font("Arial", 9);
-                    // Largeur et alignement des colonnes
-                    //  Taille client
-                    dataGridView1.Columns["document"].Width = 110; // largeur en pixels
-                    dataGridView1.Columns["client"].Width = 535;   // largeur en pixels
-                    dataGridView1.Columns["date"].Width = 90;     // largeur en pixels
-                    // Personnalisation du style de la colonne client
-                    dataGridView1.Columns["client"].DefaultCellStyle.WrapMode = DataGridViewTriState.True;                 // autorise le retour à la ligne
-                    dataGridView1.Columns["client"].DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleLeft;   // alignement vertical centré et horizontal à gauche
-                    dataGridView1.Columns["client"].DefaultCellStyle.Padding = new Padding(3, 6, 3, 6);                     // marges interne: haut = 6 et les cotés = 3
-
-                    // Ajuste automatiquement la hauteur des lignes lorsque le contenu dépasse une seule ligne
-                    dataGridView1.AutoSizeRowsMode = DataGridViewAutoSizeRowsMode.AllCells;
-                    // documents colonne
-                    dataGridView1.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleLeft;
-                    dataGridView1.Columns["date"].DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
-                    dataGridView1.Columns["ht"].DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
-                    dataGridView1.Columns["tva"].DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
-                    dataGridView1.Columns["ttc"].DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
-                    // Variables control rupture et lignes produits
-                    bool executer = false;
-                    string dateDocAvant = "";
-                    string dateDocEnCours = "";
-                    int numLigne = 0; // document
-                    int nbLigne = 0; // lignes documents
-                    while (reader.Read())
+                    // Lines are matched by prefix only; a key repeated later in the file overrides the
+                    // earlier value, and a missing key leaves an empty string.
+                    foreach (var line in File.ReadAllLines(chemin))
                     {
-
-                        // Despite its name this holds the document number; the rows are ordered by
-                        // date then number, so a change of number starts a new document.
-                        dateDocEnCours = reader["documentnumber"].ToString();
-                        // The first row read seeds the previous number so that no separator is
-                        // added before the first document.
-                        if (dateDocAvant == "")
-                        {
-                            dateDocAvant = dateDocEnCours;
-                        }
-                        // On a new document number a grey empty row separates it from the previous
-                        // one, and executer is cleared so the summary and product header are
-                        // written again.
-                        if (dateDocAvant != dateDocEnCours)
-                        {
-                            dateDocAvant = dateDocEnCours;
-                            // une ligne vide pour séparer les documents
-                            executer = false;
-                            numLigne = dataGridView1.Rows.Add();
-                            dataGridView1.Rows[numLigne].DefaultCellStyle.BackColor = System.Drawing.Color.LightGray;
-                        }
-                        string client = reader["customername"].ToString();
-                        string date = Convert.ToDateTime(reader["documentdate"]).ToString("dd/MM/yyyy");
-                        decimal _iHT = reader["AmountVatExcluded"] == DBNull.Value ? 0 : Convert.ToDecimal(reader["AmountVatExcluded"]);
-                        decimal _iTVA = reader["VatAmount"] == DBNull.Value ? 0 : Convert.ToDecimal(reader["VatAmount"]);
-                        decimal _iTTC = reader["AmountVatIncluded"] == DBNull.Value ? 0 : Convert.ToDecimal(reader["AmountVatIncluded"]);
-
-                        string marque = reader["VehicleBrandId"].ToString();
-                        string modele = reader["VehicleModelcaption"].ToString();
-                        string kilom = reader["VehicleMileage"].ToString();
-                        string immat = reader["VehicleRegistrationNumber"].ToString();
-                        // Quantitatiff
-                        string prod = reader["itemid"].ToString();
-                        string descr = reader["descriptionclear"].ToString();
-                        decimal _nQte = reader["Quantity"] == DBNull.Value ? 0 : Convert.ToDecimal(reader["Quantity"]);
-                        decimal _fPuHT = reader["SalePriceVatExcluded"] == DBNull.Value ? 0 : Convert.ToDecimal(reader["SalePriceVatExcluded"]);
-                        decimal _iRemise = reader["UnitDiscountRate"] == DBNull.Value ? 0 : Convert.ToDecimal(reader["UnitDiscountRate"]);
-                        decimal _iTotal = reader["NetAmountVatExcluded"] == DBNull.Value ? 0 : Convert.ToDecimal(reader["NetAmountVatExcluded"]);
-                        // Remplir le datagridview avec les documents et caractéristiques véhicule
-                        if (executer == false)
-                        {
-                            numLigne = dataGridView1.Rows.Add(dateDocEnCours, client, date, _iHT.ToString("N2"), _iTVA.ToString("N2"), _iTTC.ToString("N2"), marque, modele, kilom, immat);
-                            // bleu clair
-                            dataGridView1.Rows[numLigne].DefaultCellStyle.BackColor = System.Drawing.Color.LightBlue;
-                            // titre
-                            dataGridView1.Rows[numLigne].DefaultCellStyle.Font = new Font("Arial", 10, FontStyle.Bold);
-                            executer = true;
-                            // initiation titre produit
-                            numLigne = dataGridView1.Rows.Add("REFERENCE", "DESIGNATION / COMMENTAIRE", "QTE", "PU HT", "REMISE", "TOTAL HT");
-                            dataGridView1.Rows[numLigne].DefaultCellStyle.BackColor = System.Drawing.Color.LightSalmon;
-                        }
-                        // Remplir DataGridView avec les produits
-                        dataGridView1.Rows.Add(prod, descr, _nQte.ToString("N2"), _fPuHT.ToString("N2"), _iRemise.ToString("N2"), _iTotal.ToString("N2"));
-                        nbLigne++;
-                        // The count covers product lines only, not the summary, header or
-                        // separator rows, and stops reading after the 500th line.
-                        if (nbLigne >= 500)
-                        {
-                            // uniquement pour la limite
-                            MessageBox.Show("Vous avez atteint la limite de 500 lignes");
-                            break;
-                        }
-                        //------------------------------------------------------------------------------
+                        if (line.StartsWith("DataSource=")) DataSource = line.Substring("DataSource=".Length);
+                        if (line.StartsWith("InitialCatalog=")) InitialCatalog = line.Substring("InitialCatalog=".Length);
+                        if (line.StartsWith("UserID=")) UserID = line.Substring("UserID=".Length);
                     }
-                    reader.Close();
+                    // Connexion à la base de l'option renseignée par l'utilisateur -----------------------------
+                    string connectionString = $"Data Source={DataSource};Initial Catalog={InitialCatalog};User ID={UserID};Password=CHANGE_ME;TrustServerCertificate=True;";
+                    using (SqlConnection connection = new SqlConnection(connectionString))
+                    {
+                        connection.Open();
+                        // Requête SELECT  
+                        string champs = "Saledocument.id, " +
+                                        "Saledocument.documentnumber, " +
+                                        "Saledocument.Customername, " +
+                                        "Saledocument.Documentdate, " +
+                                        "Saledocument.Numberprefix, " +
+                                        "SaleDocument.AmountVatExcluded, " +
+                                        "SaleDocument.VatAmount, " +
+                                        "SaleDocument.AmountVatIncluded, " +
+                                        "VehicleAssociatedSaleDocument.Vehicleregistrationnumber, " +
+                                        "VehicleAssociatedSaleDocument.vehiclemodelid, " +
+                                        "VehicleModel.VehicleBrandId, " +
+                                        "VehicleModel.caption AS VehicleModelcaption, " +
+                                        "VehicleAssociatedSaleDocument.VehicleMileage, " +
+                                        "VehicleAssociatedSaleDocument.VehicleRegistrationNumber, " +
+                                        "SaledocumentLine.Itemid, " +
+                                        "SaledocumentLine.descriptionclear, " +
+                                        "SaledocumentLine.quantity, " +
+                                        "SaledocumentLine.SalePriceVatExcluded," +
+                                        "SaleDocumentLine.UnitDiscountRate, " +
+                                        "SaleDocumentLine.NetAmountVatExcluded, " +
+                                        "Saledocumentline.Lineorder" ;
+                        // DISTINCT removes rows that the joins would duplicate; ordering by line order
+                        // keeps each document's lines in sequence under its summary row.
+                        string query = $"SELECT DISTINCT {champs} " +
+                                            "FROM Saledocument " +
+                                            "LEFT JOIN VehicleAssociatedSaleDocument " +
+                                            "ON Saledocument.id = VehicleAssociatedSaleDocument.saledocumentid " +
+                                            "LEFT JOIN SaleDocumentLine " +
+                                            "ON Saledocument.id = SaledocumentLine.Documentid " +
+                                            "LEFT JOIN VehicleModel " +
+                                            "ON VehicleAssociatedSaleDocument.VehicleModelId = VehicleModel.Id " +
+                                            "WHERE VehicleAssociatedSaleDocument.Vehicleregistrationnumber LIKE @immat " +
+                                            "AND Saledocument.Numberprefix IN ('FA', 'AV', 'FV', 'TMP') " +
+                                            "ORDER BY Saledocument.Documentdate DESC, " +
+                                            "Saledocument.documentnumber DESC, Saledocumentline.Lineorder;";
+
+                        // Exécution de la requête
+                        SqlCommand command = new SqlCommand(query, connection);
+
+                        // The plate is passed as a parameter wrapped in % so any registration
+                        // containing the typed text matches; an empty box never reaches this point.
+                        command.Parameters.AddWithValue("@immat", "%" + textBox1.Text + "%");
+                        SqlDataReader reader = command.ExecuteReader();
+
+                        // Remplir DataGridView
+                        dataGridView1.Rows.Clear();
+                        dataGridView1.Columns.Clear();
+                        dataGridView1.Columns.Add("document", "Document");
+                        dataGridView1.Columns.Add("client", "Client");
+                        dataGridView1.Columns.Add("date", "Date");
+                        dataGridView1.Columns.Add("ht", "Total HT");
+                        dataGridView1.Columns.Add("tva", "Total TVA");
+                        dataGridView1.Columns.Add("ttc", "Total TTC");
+                        dataGridView1.Columns.Add("marque", "Marque");
+                        dataGridView1.Columns.Add("modele", "Modèle");
+                        dataGridView1.Columns.Add("km", "Kilomètres");
+                        dataGridView1.Columns.Add("immat", "Immatr.");
+
+                        // Style en-têtes de colonnes
+                        dataGridView1.EnableHeadersVisualStyles = false;
+                        dataGridView1.ColumnHeadersDefaultCellStyle.BackColor = System.Drawing.Color.LightBlue;
+                        dataGridView1.ColumnHeadersDefaultCellStyle.Font = new Font("Arial", 10, FontStyle.Bold);
+
+                        // Style du texte dans les cellules
+                        dataGridView1.DefaultCellStyle.Font = new Font("Arial", 9);
+                        // Largeur et alignement des colonnes
+                        //  Taille client
+                        dataGridView1.Columns["document"].Width = 110; // largeur en pixels
+                        dataGridView1.Columns["client"].Width = 535;   // largeur en pixels
+                        dataGridView1.Columns["date"].Width = 90;     // largeur en pixels
+                        // Personnalisation du style de la colonne client
+                        dataGridView1.Columns["client"].DefaultCellStyle.WrapMode = DataGridViewTriState.True;                 // autorise le retour à la ligne
+                        dataGridView1.Columns["client"].DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleLeft;   // alignement vertical centré et horizontal à gauche
+                        dataGridView1.Columns["client"].DefaultCellStyle.Padding = new Padding(3, 6, 3, 6);                     // marges interne: haut = 6 et les cotés = 3
+
+                        // Ajuste automatiquement la hauteur des lignes lorsque le contenu dépasse une seule ligne
+                        dataGridView1.AutoSizeRowsMode = DataGridViewAutoSizeRowsMode.AllCells;
+                        // documents colonne
+                        dataGridView1.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleLeft;
+                        dataGridView1.Columns["date"].DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
+                        dataGridView1.Columns["ht"].DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
+                        dataGridView1.Columns["tva"].DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
+                        dataGridView1.Columns["ttc"].DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
+                        // Variables control rupture et lignes produits
+                        bool executer = false;
+                        string dateDocAvant = "";
+                        string dateDocEnCours = "";
+                        int numLigne = 0; // document
+                        int nbLigne = 0; // lignes documents
+                        while (reader.Read())
+                        {
+
+                            // Despite its name this holds the document number; the rows are ordered by
+                            // date then number, so a change of number starts a new document.
+                            dateDocEnCours = reader["documentnumber"].ToString();
+                            // The first row read seeds the previous number so that no separator is
+                            // added before the first document.
+                            if (dateDocAvant == "")
+                            {
+                                dateDocAvant = dateDocEnCours;
+                            }
+                            // On a new document number a grey empty row separates it from the previous
+                            // one, and executer is cleared so the summary and product header are
+                            // written again.
+                            if (dateDocAvant != dateDocEnCours)
+                            {
+                                dateDocAvant = dateDocEnCours;
+                                // une ligne vide pour séparer les documents
+                                executer = false;
+                                numLigne = dataGridView1.Rows.Add();
+                                dataGridView1.Rows[numLigne].DefaultCellStyle.BackColor = System.Drawing.Color.LightGray;
+                            }
+                            string client = reader["customername"].ToString();
+                            string date = Convert.ToDateTime(reader["documentdate"]).ToString("dd/MM/yyyy");
+                            decimal _iHT = reader["AmountVatExcluded"] == DBNull.Value ? 0 : Convert.ToDecimal(reader["AmountVatExcluded"]);
+                            decimal _iTVA = reader["VatAmount"] == DBNull.Value ? 0 : Convert.ToDecimal(reader["VatAmount"]);
+                            decimal _iTTC = reader["AmountVatIncluded"] == DBNull.Value ? 0 : Convert.ToDecimal(reader["AmountVatIncluded"]);
+
+                            string marque = reader["VehicleBrandId"].ToString();
+                            string modele = reader["VehicleModelcaption"].ToString();
+                            string kilom = reader["VehicleMileage"].ToString();
+                            string immat = reader["VehicleRegistrationNumber"].ToString();
+                            // Quantitatiff
+                            string prod = reader["itemid"].ToString();
+                            string descr = reader["descriptionclear"].ToString();
+                            decimal _nQte = reader["Quantity"] == DBNull.Value ? 0 : Convert.ToDecimal(reader["Quantity"]);
+                            decimal _fPuHT = reader["SalePriceVatExcluded"] == DBNull.Value ? 0 : Convert.ToDecimal(reader["SalePriceVatExcluded"]);
+                            decimal _iRemise = reader["UnitDiscountRate"] == DBNull.Value ? 0 : Convert.ToDecimal(reader["UnitDiscountRate"]);
+                            decimal _iTotal = reader["NetAmountVatExcluded"] == DBNull.Value ? 0 : Convert.ToDecimal(reader["NetAmountVatExcluded"]);
+                            // Remplir le datagridview avec les documents et caractéristiques véhicule
+                            if (executer == false)
+                            {
+                                numLigne = dataGridView1.Rows.Add(dateDocEnCours, client, date, _iHT.ToString("N2"), _iTVA.ToString("N2"), _iTTC.ToString("N2"), marque, modele, kilom, immat);
+                                // bleu clair
+                                dataGridView1.Rows[numLigne].DefaultCellStyle.BackColor = System.Drawing.Color.LightBlue;
+                                // titre
+                                dataGridView1.Rows[numLigne].DefaultCellStyle.Font = new Font("Arial", 10, FontStyle.Bold);
+                                executer = true;
+                                // initiation titre produit
+                                numLigne = dataGridView1.Rows.Add("REFERENCE", "DESIGNATION / COMMENTAIRE", "QTE", "PU HT", "REMISE", "TOTAL HT");
+                                dataGridView1.Rows[numLigne].DefaultCellStyle.BackColor = System.Drawing.Color.LightSalmon;
+                            }
+                            // Remplir DataGridView avec les produits
+                            dataGridView1.Rows.Add(prod, descr, _nQte.ToString("N2"), _fPuHT.ToString("N2"), _iRemise.ToString("N2"), _iTotal.ToString("N2"));
+                            nbLigne++;
+                            // The count covers product lines only, not the summary, header or
+                            // separator rows, and stops reading after the 500th line.
+                            if (nbLigne >= 500)
+                            {
+                                // uniquement pour la limite
+                                MessageBox.Show("Vous avez atteint la limite de 500 lignes");
+                                break;
+                            }
+                            //------------------------------------------------------------------------------
+                        }
+                        reader.Close();
+                    }
+                    formAttente.Close();
                 }
-                formAttente.Close();
+                catch (Exception ex)
+                {
+                    // ini absent, base injoignable ou requête en échec : fermer l'attente et afficher l'erreur
+                    formAttente.Close();
+                    MessageBox.Show(ex.Message);
+                }
             }
             else
             {

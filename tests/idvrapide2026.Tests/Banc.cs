@@ -48,13 +48,14 @@ namespace idvrapide2026.Tests
             return libre;
         }
 
-        // Le dossier de travail, avec l'ini que lit la recherche, pointé sur le remplaçant.
-        public static string PreparerDossier()
+        // Le dossier de travail, avec l'ini que lit la recherche, pointé sur le remplaçant (ou sur
+        // portIni, où rien n'écoute).
+        public static string PreparerDossier(int portIni = 0)
         {
             string dossier = Path.Combine(Path.GetTempPath(), "idvrapide2026-tests");
             Directory.CreateDirectory(dossier);
             Environment.CurrentDirectory = dossier;
-            File.WriteAllText(@"C:\IDVRAPIDE2026\idvrapide.ini", $"[SQL]\r\nDataSource=localhost,{port.Value}\r\nInitialCatalog=MABASE\r\nUserID=sa");
+            File.WriteAllText(@"C:\IDVRAPIDE2026\idvrapide.ini", $"[SQL]\r\nDataSource=localhost,{(portIni == 0 ? port.Value : portIni)}\r\nInitialCatalog=MABASE\r\nUserID=sa");
             return dossier;
         }
 

@@ -42,6 +42,21 @@ namespace idvrapide2026.Tests
         }
 
         [Fact]
+        public void BaseInjoignableDitLErreurEtFermeLAttente()
+        {
+            Banc.PreparerDossier(Banc.PortLibre());
+            bool attente = true;
+            var messages = Banc.Executer(() =>
+            {
+                Banc.Rechercher("AB-123");
+                attente = Application.OpenForms.OfType<FormAttente>().Any();
+            });
+            Assert.Single(messages);
+            Assert.Contains("SQL Server", messages[0]);
+            Assert.False(attente);
+        }
+
+        [Fact]
         public void ImmatriculationVideNeLancePasDeRequete()
         {
             Banc.PreparerDossier();
