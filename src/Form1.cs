@@ -206,14 +206,15 @@ namespace idvrapide2026
         // +------------------- licence
         private void PrintDocument_PrintPage(object sender, PrintPageEventArgs e)
         {
-            Font font = new Font("Arial", 8);
-            Font fontSmall = new Font("Arial", 6);
-            Font fontHeader = new Font("Arial", 9, FontStyle.Bold);
+            using Font font = new Font("Arial", 8);
+            using Font fontSmall = new Font("Arial", 6);
+            using Font fontHeader = new Font("Arial", 9, FontStyle.Bold);
+            using Font fontTitre = new Font("Arial", 12, FontStyle.Bold);
 
             int y = 40;
 
             // titre
-            e.Graphics.DrawString("HISTORIQUE VEHICULE", new Font("Arial", 12, FontStyle.Bold), Brushes.Black, 20, y);
+            e.Graphics.DrawString("HISTORIQUE VEHICULE", fontTitre, Brushes.Black, 20, y);
             y += 40;
 
             // en-têtes des colonnes
