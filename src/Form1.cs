@@ -472,28 +472,28 @@ namespace idvrapide2026
                         dataGridView1.Columns["ttc"].DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
                         // Variables control rupture et lignes produits
                         bool executer = false;
-                        string dateDocAvant = "";
-                        string dateDocEnCours = "";
+                        string numDocAvant = "";
+                        string numDocEnCours = "";
                         int numLigne = 0; // document
                         int nbLigne = 0; // lignes documents
                         while (reader.Read())
                         {
 
-                            // Despite its name this holds the document number; the rows are ordered by
-                            // date then number, so a change of number starts a new document.
-                            dateDocEnCours = reader["documentnumber"].ToString();
+                            // The rows are ordered by date then number, so a change of number starts a
+                            // new document.
+                            numDocEnCours = reader["documentnumber"].ToString();
                             // The first row read seeds the previous number so that no separator is
                             // added before the first document.
-                            if (dateDocAvant == "")
+                            if (numDocAvant == "")
                             {
-                                dateDocAvant = dateDocEnCours;
+                                numDocAvant = numDocEnCours;
                             }
                             // On a new document number a grey empty row separates it from the previous
                             // one, and executer is cleared so the summary and product header are
                             // written again.
-                            if (dateDocAvant != dateDocEnCours)
+                            if (numDocAvant != numDocEnCours)
                             {
-                                dateDocAvant = dateDocEnCours;
+                                numDocAvant = numDocEnCours;
                                 // une ligne vide pour séparer les documents
                                 executer = false;
                                 numLigne = dataGridView1.Rows.Add();
@@ -519,7 +519,7 @@ namespace idvrapide2026
                             // Remplir le datagridview avec les documents et caractéristiques véhicule
                             if (executer == false)
                             {
-                                numLigne = dataGridView1.Rows.Add(dateDocEnCours, client, date, _iHT.ToString("N2"), _iTVA.ToString("N2"), _iTTC.ToString("N2"), marque, modele, kilom, immat);
+                                numLigne = dataGridView1.Rows.Add(numDocEnCours, client, date, _iHT.ToString("N2"), _iTVA.ToString("N2"), _iTTC.ToString("N2"), marque, modele, kilom, immat);
                                 // bleu clair
                                 dataGridView1.Rows[numLigne].DefaultCellStyle.BackColor = System.Drawing.Color.LightBlue;
                                 // titre
