@@ -235,7 +235,7 @@ namespace idvrapide2026
             y += 10;
 
             bool estAfficher = true;
-            bool lignePetite = true;
+            bool ligneEnteteOuPied = true;
             //
             // structure d'une facture:
             // n facture column1 : id,documentnumber,customername,documentdate,vatamount,amountvatincluded
@@ -262,7 +262,7 @@ namespace idvrapide2026
                     //
                     if (estAfficher)
                     {
-                        lignePetite = false;
+                        ligneEnteteOuPied = false;
                         //  lire et sauvegarder les cellules de la ligne
                         client = ligne.Cells[1].Value?.ToString();
                         string date = ligne.Cells[2].Value?.ToString();
@@ -284,7 +284,7 @@ namespace idvrapide2026
                         if (prd == "REFERENCE")
                         {
                             e.Graphics.FillRectangle(Brushes.LightGray, bandeau);
-                            lignePetite = true;
+                            ligneEnteteOuPied = true;
                         }
                         else
                         {
@@ -292,7 +292,7 @@ namespace idvrapide2026
                             if (immatr != "" && immatr != null)
                             {
                                 e.Graphics.FillRectangle(Brushes.LightPink, bandeau);
-                                lignePetite = true;
+                                ligneEnteteOuPied = true;
                             }
 
                             else
@@ -302,7 +302,7 @@ namespace idvrapide2026
                             }
                         }
                         // --- affichage des cellules sur un espace de 10 colonnes dans le document A4 landscape
-                        if (lignePetite == true)
+                        if (ligneEnteteOuPied == true)
                         {
                             // lignes en -entete ou pied
                             e.Graphics.DrawString(prd, font, Brushes.Black, 20, y);
