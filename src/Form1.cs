@@ -356,7 +356,7 @@ namespace idvrapide2026
         }
         private void button1_Click(object sender, EventArgs e)
         {
-            // FormMessage pour informer en attente de la recherche
+            // FormAttente pour informer en attente de la recherche
             FormAttente formAttente = new FormAttente();
             formAttente.Show();
             formAttente.Refresh(); // forcer le rendu immédiat du message
